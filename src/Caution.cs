@@ -1,0 +1,19 @@
+namespace Renlenia {
+  using System;
+  using Davinci.Unity;
+  using UnityEngine;
+  using UniRx;
+  using DG.Tweening;
+
+  public class Caution : MyMonoBehaviour {
+    [SerializeField] private float Timeout;
+
+    void Start() {
+      // AddTo cancels the pending return to title if this object is destroyed first.
+      Alarm.timer(Timeout).Subscribe(_ => {
+        SceneCoordinator.Instance.toTitle();
+      }).AddTo(this);
+    }
+  }
+
+}
