@@ -3,7 +3,6 @@ namespace Renlenia {
   using Davinci.Unity;
   using UnityEngine;
   using UniRx;
-  using DG.Tweening;
 
   public class Caution : MyMonoBehaviour {
     [SerializeField] private float Timeout;

@@ -12,52 +12,8 @@ using UnityEngine.Advertisements;
 
 namespace Renlenia
 {
-	public class MainMenu : UniqueComponent<MainMenu>
+	public partial class MainMenu : UniqueComponent<MainMenu>
 	{
-		/// <summary>
-		/// These names are the menu and popup keys passed to pushActiveMenu, changeActiveMenu and
-		/// showPopupWindow.
-		/// </summary>
-		private const string Menu_Mypage_Change_Player_Avatar = "Menu_Mypage_Change_Player_Avatar";
-		private const string Menu_Ranking = "Menu_Ranking";
-		private const string Menu_Other = "Menu_Other";
-		private const string Menu_Other_Transfer = "Menu_Other_Transfer";
-		private const string Menu_Other_Invite_And_Code = "Menu_Other_Invite_And_Code";
-		private const string Menu_Other_Invite_And_Code_Friend_Invite = "Menu_Other_Invite_And_Code_Friend_Invite";
-		private const string Menu_Other_Invite_And_Code_Input_Code = "Menu_Other_Invite_And_Code_Input_Code";
-		private const string Menu_Weapon_Detail = "Menu_Weapon_Detail";
-		private const string Popup_Confirm_Transfer = "Popup_Confirm_Transfer";
-
-		[SerializeField] private Button BonusChanceOnMissionMenuButton;
-		[SerializeField] private ScrollRect ActivityScrollView;
-		[SerializeField] private WeaponSelectMenu WeaponSelectMenu;
-		[SerializeField] private InputField Password;
-		[SerializeField] private InputField CodeField;
-		[SerializeField] private GameObject Clickguard;
-		[SerializeField] private GameObject ActivePopup;
-
-		[SerializeField] private Text TransferId;
-		[SerializeField] private Text ResultPassword;
-
-		[SerializeField] private Button MissionSingleStartButton;
-
-		[SerializeField] private Text ClassMissionClassDownTimeText;
-		[SerializeField] private Text ClassMissionClassDownTimeLabelText;
-
-		[SerializeField] private GameObject RankingNodeRoot;
-
-		[SerializeField] private AvatarSelectMenu AvatarSelectMenu;
-
-		[SerializeField] private Button SendReliefAllButton;
-
-		[SerializeField] private Button EventRanking;
-
-		[SerializeField] private Button LineInfoButton;
-
-		[SerializeField] private Button ToCaEvent;
-
-		private bool playedAllAnimationAtLogin = false;
-
 		private void onBeforeShowClassMission(Unit x)
 		{
 			showClassMission();

@@ -3,12 +3,8 @@ namespace Renlenia
 	using Davinci;
 	using Davinci.Unity;
 	using Davinci.Unity.Utils;
-	using OnMemory;
-	using RMCLibrary.Classes;
-	using RMCLibrary.Utils;
 	using System;
 	using System.Collections.Generic;
-	using TapJoyDDN;
 	using UniRx;
 	using UnityEngine;
 	using UnityEngine.SceneManagement;

@@ -1,7 +1,7 @@
 using System.Linq;
 using System.Text;
 using ExitGames.Client.Photon;
-using Velrono.Unity.Utils;
+using Davinci.Unity.Utils;
 
 namespace Renlenia.GameRoomMatchMakeHelper
 {
