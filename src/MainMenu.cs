@@ -9,6 +9,11 @@ namespace Renlenia
 	using UnityEngine;
 	using UnityEngine.SceneManagement;
 	using UnityEngine.UI;
+	using System.Linq;
+	using System.Text;
+	using Renlenia.GameRoomMatchMakeHelper;
+	using Renlenia.Helper;
+	using UnityEngine.Advertisements;
 
     /// <summary>
     /// メインメニュー
@@ -2253,6 +2258,637 @@ namespace Renlenia
         /// </summary>
         private bool IsAlreadyShowBonusChanceNow = false;
 #endregion
+
+        #region 開始と画面遷移 (Start and the methods that the handlers of MainMenu.2.cs call)
+
+        /// <summary>
+        /// Menus pushed under the active one, the latest on top; CommonReturn goes back to it.
+        /// </summary>
+        private readonly Stack<GameObject> MenuStack = new Stack<GameObject>();
+
+        /// <summary>
+        /// The mission that the start buttons play. The mission list that sets it is not in this commit.
+        /// </summary>
+        private string SelectedMissionId;
+
+        /// <summary>
+        /// The players that a "specify" start looks for: set by partner selection, the friends by default.
+        /// </summary>
+        private long[] SpecifiedUserIds;
+
+        /// <summary>
+        /// The mission's connection: it stays open through the mission (an unreferenced one would disconnect
+        /// when collected), is kept by the scene coordinator (released if that is destroyed) and is let go
+        /// when the next mission starts.
+        /// </summary>
+        private static SharedMasterServerConnection MissionConnection;
+
+        private const string Game_Main_Scene = "GameMain";
+        private const string Movie_Ads_Placement_Id = "rewardedVideo";
+
+        /// <summary>
+        /// Subscribes each handler of MainMenu.2.cs to its control (the README lists those left unwired).
+        /// </summary>
+        private void Start()
+        {
+            foreach (GameObject view in Menus.Concat(Popups))
+            {
+                view.SetActive(false);
+            }
+            ActivePopup.SetActive(false);
+            BonusChanceByMovieAds.SetActive(false);
+            ToCaEvent.gameObject.SetActive(false);
+            changeActiveMenu(Menu_Mypage, null);
+            changeMenuAfterBonusChance();
+            gv g = UniqueComponent<gv>.Instance;
+
+            // Navigation
+            click(CommonReturn, _ => returnActiveMenu());
+            Mypage.OnClickAsObservable().Do(onBeforeShowMainMenu).Subscribe(_ => changeActiveMenu(Menu_Mypage, null)).AddTo(this);
+            Mission.OnClickAsObservable().Do(_ => changeActiveMenu(Menu_Mission, null)).Subscribe(onResetMenuMissionBonusChanceButton).AddTo(this);
+            click(Shop, _ => changeActiveMenu(Menu_Shop, null));
+            click(Other, _ => changeActiveMenu(Menu_Other, null));
+            click(CollaboButton, _ => pushActiveMenu(Menu_Collaboration_Ca, null));
+            foreach (Button close in new[] { GachaDetailCloseButton, WeaponSlotResetCloseButton, PlayMissionCloseButton, GachaNoButton })
+            {
+                click(close, onClose);
+            }
+
+            // Class mission, story history
+            click(ClassMissionButton, onBeforeShowClassMission);
+            Observable.Interval(TimeSpan.FromSeconds(1)).Subscribe(onClassDown).AddTo(this);
+            click(ClassMissionClassUpButton, onClickMenuMissionClassUp);
+            click(StoryHistoryButton, onAchieveStoryMission);
+
+            // Badges
+            this.ObserveEveryValueChanged(_ => g.LineMessageCount).Subscribe(onLineMessageCountChanged).AddTo(this);
+            this.ObserveEveryValueChanged(_ => g.UserGiftList.Count).Subscribe(onNewGiftCountChanged).AddTo(this);
+            this.ObserveEveryValueChanged(_ => g.HoldOtherRequestFriends.Count).Subscribe(onFriendHoldOtherRequestCountChanged).AddTo(this);
+            this.ObserveEveryValueChanged(_ => g.AcceptedFriends.Count(f => f.ReliefState != gv.Friend.ReliefStateType.Sent))
+                .Subscribe(onFriendReliefSendOrReceiveCountChanged).AddTo(this);
+
+            // Bonus chance
+            BonusChanceOnMissionMenuButton.OnClickAsObservable().Where(canAchieveBonusChance)
+                .SelectMany(onClickMenuMissionAtnSee).Subscribe(onSuccessBonusChance).AddTo(this);
+
+            // Mission start, partners, rankings, trophies
+            click(MissionSingleStartButton, onClickMissionSingleStart);
+            click(MissionMultiSpecifyStartButton, onClickMissionMultiSpecify);
+            click(MissionMultiAnyoneStartButton, onClickMissionMultiAnyone);
+            click(MissionSingleStartButtonForStory, onClickMissionSingle);
+            click(MissionMultiStartButtonForStory, onClickMissionCoop);
+            click(MissionPartnarSelectFriend, onClickFriend);
+            click(MissionPartnarSelectTeam, onClickTeam);
+            click(MissionRankingButton, onClickMenuMissionRanking);
+            click(RankingMissionRankingButton, onClickRegularMissionRanking);
+            click(EventRankingButton, onClickEventRanking);
+            click(TrophyRankingButton, onClickTrophyRanking);
+            TrophyButton.OnClickAsObservable().Do(onBeforeShowMenuTrophy)
+                .SelectMany(x => catchError(getTrophyInfo(x))).Subscribe(onShowMenuTrophy).AddTo(this);
+            foreach (Button reward in new[] { EventToRankingRewardButton, EventRankingReward })
+            {
+                reward.OnClickAsObservable().Do(_ => pushActiveMenu(Menu_Mission_Event_Ranking_Reward, null))
+                    .Subscribe(onRefreshEventRankingMenu).AddTo(this);
+            }
+
+            // Other menu
+            click(Community, onClickMenuOtherCommunity);
+            click(Help, onClickMenuOtherHelp);
+            click(PrivacyPolicy, onClickMenuOtherPrivacyPolicy);
+            click(Inquiry, onClickMenuOtherInquiry);
+            click(Credit, onClickMenuOtherCredit);
+            click(Everyplay, onClickEveryplay);
+            click(ToLobi, onClickCredit);
+            click(ToLobiRec, onClickPurchase);
+            LobiRecEnable.isOn = g.IsEnableRecord;
+            LobiRecEnable.OnValueChangedAsObservable().Subscribe(onFinishRecord).AddTo(this);
+            click(ToTwitter, onClickTwitter);
+            click(ToFacebook, onClickFacebook);
+
+            // Transfer, invite and code
+            click(Transfer, onClickMenuOtherTransfer);
+            Password.OnValueChangedAsObservable().Select(isNotEmptyTransferPassword).SubscribeToInteractable(TransferOk).AddTo(this);
+            click(TransferOk, onClickMenuOtherTransferConfirm);
+            click(ConfirmTransferOk, onClickMenuOtherTransferCancel);
+            click(InviteAndCodeButton, onClickMenuOtherInviteAndCode);
+            click(InviteFriendButton, onClickMenuOtherInviteAndCodeFriendInvite);
+            click(InputCodeButton, onClickMenuOtherInviteAndCodeInputCode);
+            click(InviteLINEButton, onClickLineSendButton);
+            click(SendCodeButton, onClickCodeConfirm);
+
+            // Collabo event
+            this.ObserveEveryValueChanged(_ => g.EventList).Select(searchCollaboEvent).Subscribe(onChangeCollaboEventFinish).AddTo(this);
+            click(ToCaEvent, onClickToCaEventBanner);
+            click(ToCaAvatarShop, onClickAvatarShopButton);
+            click(ToCaHP, onClickCaHp);
+            click(ToCaTwitter, onClickCaTwitter);
+            click(ToCaPixiv, onClickCaPixiv);
+            click(ToCaDeinosHP, onClickDItl);
+
+            // Avatars
+            this.ObserveEveryValueChanged(_ => isEnableToChangeAvatarList(g.PossessionAvatarList)).SubscribeToInteractable(ChangeAvatar).AddTo(this);
+            ChangeAvatar.OnClickAsObservable().Do(onBeforeChangePlayerAvatar).Subscribe(onChangeMenuMypageChangePlayerAvatar).AddTo(this);
+            IObservable<AvatarNode> selected = AvatarSelectMenu.SelectNode.Where(node => node != null);
+            selected.Select(getAvatarName).SubscribeToText(EquipAvatarText).AddTo(this);
+            selected.Select(getCompanyName).SubscribeToText(EquipAvatarBrandText).AddTo(this);
+            selected.Select(getAvatarType).SubscribeToText(EquipAvatarSkillText).AddTo(this);
+            selected.Select(enableChangeAvatar).SubscribeToInteractable(EquippedChange).AddTo(this);
+            Text equippedChangeLabel = EquippedChange.GetComponentsInChildren<Text>(true).FirstOrDefault();
+            if (equippedChangeLabel != null)
+            {
+                selected.Select(enableChangeAvatarFlag).Select(equipAvatarButtonText).SubscribeToText(equippedChangeLabel).AddTo(this);
+            }
+            EquippedChange.OnClickAsObservable().Select(getSelectedAvatar).Subscribe(onEquipAvatar).AddTo(this);
+
+            // Friends
+            FriendListButton.OnClickAsObservable().Do(onBeforeShowMenuFriendList)
+                .SelectMany(x => catchError(onChangeMenuFriendList(x))).Subscribe(onShowMenuFriendList).AddTo(this);
+            click(WaitAcceptButton, onClickFriendListFriend);
+            click(HoldOtherRequestButton, onClickFriendListNewFriend);
+            click(SendReliefAllButton, onClickSendReliefAll);
+
+            // Weapons and shops
+            click(FilterWeaponButton, filteringWeaponSelectMenu);
+            GachaYesButton.OnClickAsObservable().Do(onBeforeBuySlot).Subscribe(onBuyWeaponOrTicket).AddTo(this);
+            click(WeaponShopButton, onClickSlotGachaHorizontal);
+            click(AvatarShopButton, onClickAvatarGachaHorizontal);
+            click(ZCoinShopButton, onClickZCoinShop);
+            click(VaccineShopButton, onClickVaccineShop);
+            click(SCTShopButton, onClickCoinShop);
+            click(TicketGachaButton, onClickTicketGachaHorizontal);
+        }
+
+        private void click(Button button, Action<Unit> handler)
+        {
+            button.OnClickAsObservable().Subscribe(handler).AddTo(this);
+        }
+
+        /// <summary>
+        /// A failed call shows the error and ends quietly, so that its button keeps working.
+        /// </summary>
+        private static IObservable<T> catchError<T>(IObservable<T> call)
+        {
+            return call.CatchIgnore((Exception e) => showError());
+        }
+
+        private static void showError()
+        {
+            UniqueComponent<NowLoading>.Instance.hide();
+            UniqueComponent<MessageBox>.Instance.confirm("@TEXT_267@", "@TEXT_181@", null);
+        }
+
+        /// <summary>
+        /// A list row: a child object of the root, named by its item, with its text.
+        /// </summary>
+        private static GameObject addNode(GameObject root, string name, string text)
+        {
+            var node = new GameObject(name);
+            node.transform.SetParent(root.transform);
+            if (text != null)
+            {
+                node.AddComponent<Text>().text = text;
+            }
+            return node;
+        }
+
+        // --- Navigation: the objects of Menus and Popups are found by name.
+
+        private void changeActiveMenu(string menuName, Action onShown)
+        {
+            MenuStack.Clear();
+            showMenu(menuName, onShown);
+        }
+
+        /// <summary>
+        /// Opens the menu over the active one (kept to return to); the active menu itself is not pushed again.
+        /// </summary>
+        private void pushActiveMenu(string menuName, Action onShown)
+        {
+            if (ActiveMenu != null && ActiveMenu.name == menuName)
+            {
+                return;
+            }
+            if (ActiveMenu != null)
+            {
+                MenuStack.Push(ActiveMenu);
+            }
+            showMenu(menuName, onShown);
+        }
+
+        private void returnActiveMenu()
+        {
+            if (MenuStack.Count > 0)
+            {
+                ActiveMenu.SetActive(false);
+                ActiveMenu = MenuStack.Pop();
+                ActiveMenu.SetActive(true);
+            }
+        }
+
+        private void showMenu(string menuName, Action onShown)
+        {
+            if (ActiveMenu != null)
+            {
+                ActiveMenu.SetActive(false);
+            }
+            ActiveMenu = Menus.First(menu => menu.name == menuName);
+            ActiveMenu.SetActive(true);
+            if (onShown != null)
+            {
+                onShown();
+            }
+        }
+
+        private void showPopupWindow(string popupName)
+        {
+            ActivePopup.SetActive(false);
+            ActivePopup = Popups.First(popup => popup.name == popupName);
+            ActivePopup.SetActive(true);
+        }
+
+        private void closePopupWindow()
+        {
+            ActivePopup.SetActive(false);
+        }
+
+        // --- Class mission and story
+
+        private void showClassMission()
+        {
+            pushActiveMenu(Menu_Mission_Class_Mission, null);
+            for (int i = 0; i < ClassMissionIcons.Length; i++)
+            {
+                ClassMissionIcons[i].SetActive(i == (int)UniqueComponent<gv>.Instance.user.Class);
+            }
+            onClassDown(0);
+        }
+
+        private void showMenuMissionClassUpMissionDetail()
+        {
+            pushActiveMenu(Menu_Mission_Detail, null);
+        }
+
+        private void showMissionStoryHistory()
+        {
+            pushActiveMenu(Menu_Mission_Story_History, null);
+        }
+
+        // --- Badges
+
+        private void onGiftChange(int count)
+        {
+            GiftBadge.SetActive(count > 0);
+            GiftBadgeText.text = count.ToString();
+        }
+
+        private void onFriendHoldOtherRequestChange(int count)
+        {
+            BadgeMenuFriendList.SetActive(count > 0);
+        }
+
+        private void onFriendReliefSendOrReceiveChange(int count)
+        {
+            BadgeMenuMypageFriend.SetActive(count > 0);
+        }
+
+        // --- Bonus chance by movie ad
+
+        /// <summary>
+        /// Shows the bonus chance popup. Its movie button plays an ad: a finished ad marks the bonus achieved
+        /// in gv and emits. Its close button closes it with no bonus.
+        /// </summary>
+        private IObservable<Unit> showBonusChanceByMovieAdsPopupAsObservable(gv.MovieAdsType type)
+        {
+            return System.Reactive.Linq.Observable.Create<Unit>(observer =>
+            {
+                BonusChanceByMovieAds.SetActive(true);
+                var buttons = new CompositeDisposable();
+                Action<bool> close = achieved =>
+                {
+                    buttons.Dispose();
+                    BonusChanceByMovieAds.SetActive(false);
+                    if (achieved)
+                    {
+                        UniqueComponent<gv>.Instance.AchievedMovieAds.Add(type);
+                        observer.OnNext(Unit.Default);
+                    }
+                    observer.OnCompleted();
+                };
+                BonusChanceShowMovieButton.OnClickAsObservable().Subscribe(_ => Advertisement.Show(Movie_Ads_Placement_Id,
+                    new ShowOptions { resultCallback = result => close(result == ShowResult.Finished) })).AddTo(buttons);
+                BonusChanceCloseButton.OnClickAsObservable().Subscribe(_ => close(false)).AddTo(buttons);
+                return buttons;
+            });
+        }
+
+        private void changeMenuAfterBonusChance()
+        {
+            BonusChanceOnMissionMenuButton.gameObject.SetActive(
+                !UniqueComponent<gv>.Instance.isAchievedMovieAdsStatus(gv.MovieAdsType.MenuMission));
+        }
+
+        // --- Rankings and trophies
+
+        private void onChangeRankingType(gv.RankingTypes type)
+        {
+            RankingType = type;
+            getRankingDataAndUpdateRankingAsObservable().Subscribe(_ => { }, e => showError()).AddTo(this);
+        }
+
+        private IObservable<Unit> getRankingDataAndUpdateRankingAsObservable()
+        {
+            return EtcHelper.ProcessWaiting(() => WebAPI.getRankingData(RankingType, FilterType, RankingTargetId))
+                .Select(response =>
+                {
+                    RankingResponses = new Dictionary<string, GetRankingDataResponse> { { RankingType.ToString(), response } };
+                    updateRankingNodes(false);
+                    return Unit.Default;
+                });
+        }
+
+        /// <summary>
+        /// One row per ranked player of the current type, from RankingStartIndex. The result window that would
+        /// pass true is not in this commit, so the flag changes nothing.
+        /// </summary>
+        private void updateRankingNodes(bool isAfterResult)
+        {
+            EtcHelper.destroyAllChildsForNodeRoot(RankingMemberNodeRoot);
+            GetRankingDataResponse response;
+            if (RankingResponses != null && RankingResponses.TryGetValue(RankingType.ToString(), out response))
+            {
+                foreach (GetRankingDataResponse.RankingParam rank in response.Ranking.Skip(RankingStartIndex))
+                {
+                    addNode(RankingMemberNodeRoot, rank.UserId.ToString(), string.Format("{0} {1} {2}", rank.Rank, rank.UserName, rank.Score));
+                }
+            }
+        }
+
+        private void showTrophy()
+        {
+            pushActiveMenu(Menu_Ranking_Trophy, null);
+            EtcHelper.destroyAllChildsForNodeRoot(TrophyNodeRoot);
+            foreach (GetTrophyInfoResponse.TrophyDataParam trophy in UniqueComponent<gv>.Instance.TrophyAchievedData)
+            {
+                addNode(TrophyNodeRoot, trophy.TrophyId, null).AddComponent<Toggle>().isOn = trophy.IsAchieved;
+            }
+        }
+
+        // --- Other menu
+
+        private void showMenuOtherCommunity()
+        {
+            pushActiveMenu(Menu_Community, null);
+        }
+
+        private void showMenuOtherHelp()
+        {
+            pushActiveMenu(Menu_Single_Scroll_Window, null);
+        }
+
+        private void showMenuOtherPrivacyPolicy()
+        {
+            pushActiveMenu(Menu_Other_Privacy_Policy, null);
+        }
+
+        /// <summary>
+        /// The inquiry form is a page outside the game.
+        /// </summary>
+        private void showMenuOtherInquiry()
+        {
+            Application.OpenURL(GameConfig.Inquiry_Url);
+        }
+
+        private void showMenuOtherCredit()
+        {
+            pushActiveMenu(Menu_Other_Credit, null);
+        }
+
+        private void showEveryplay()
+        {
+            global::Everyplay.Show();
+        }
+
+        private void sendLINE()
+        {
+            Application.OpenURL(string.Format(GameConfig.Line_Share_Url,
+                Uri.EscapeDataString(UniqueComponent<gv>.Instance.user.InviteCode ?? string.Empty)));
+        }
+
+        // --- Collabo event
+
+        private void onClickEventBanner(GameEvent gameEvent)
+        {
+            if (gameEvent != null)
+            {
+                EventName.text = Translator.get(gameEvent.Name);
+                EventDescription.text = Translator.get(gameEvent.Description);
+                pushActiveMenu(Menu_Mission_Event, null);
+            }
+        }
+
+        // --- Friends
+
+        /// <summary>
+        /// Shows the friend menu with one row per friend of the list given (the tab's status).
+        /// </summary>
+        private void changeFriendListMenuStatus(List<gv.Friend> friends, gv.Friend.FriendStatus status)
+        {
+            pushActiveMenu(Menu_Mypage_Friend, null);
+            EtcHelper.destroyAllChildsForNodeRoot(FriendNodeRoot);
+            foreach (gv.Friend friend in friends.Where(f => f.Status == status))
+            {
+                addNode(FriendNodeRoot, friend.UserInfo.Id.ToString(), friend.UserInfo.UserName);
+            }
+        }
+
+        private void sendReliefSupplies(long[] userIds)
+        {
+            EtcHelper.ProcessWaiting(() => WebAPI.sendReliefSupplies(userIds))
+                .Subscribe(response =>
+                    {
+                        foreach (CompleteRewardCodeResponse.FriendDataParam friend in response.FriendData)
+                        {
+                            UniqueComponent<gv>.Instance.setFriendInfo(friend);
+                        }
+                        changeFriendListMenuStatus(UniqueComponent<gv>.Instance.RankOrderAcceptedFriends, gv.Friend.FriendStatus.Friend);
+                    },
+                    e => showError())
+                .AddTo(this);
+        }
+
+        // --- Weapons and shops
+
+        private void filteringWeaponSlotReset(List<gv.UserWeapon> weapons)
+        {
+            filteringUserWeapon(weapons, -1, true, false);
+        }
+
+        /// <summary>
+        /// Lists the weapons given in the weapon select menu. The selection, owner and buy flags belong to
+        /// the weapon nodes' own view, which is not in this commit.
+        /// </summary>
+        private void filteringUserWeapon(List<gv.UserWeapon> weapons, int selectIndex, bool isMyUserWeapon, bool isBuyWeapon)
+        {
+            EtcHelper.destroyAllChildsForNodeRoot(WeaponSelectMenu.gameObject);
+            foreach (gv.UserWeapon weapon in weapons)
+            {
+                addNode(WeaponSelectMenu.gameObject, weapon.WeaponId, weapon.WeaponId);
+            }
+        }
+
+        private void openBuyWeapon()
+        {
+            closePopupWindow();
+            WeaponSelectMenu.IsBuyWeapon = true;
+            pushActiveMenu(Menu_Shop_Buy_Weapon, null);
+            UniqueComponent<NowLoading>.Instance.hide();
+        }
+
+        private void showShopWeapon()
+        {
+            ExecuteWeaponShopType = gv.WeaponShopType.Weapon;
+            pushActiveMenu(Menu_Shop_Weapon, null);
+        }
+
+        private void showShopWeaponSelectTicket()
+        {
+            ExecuteWeaponShopType = gv.WeaponShopType.Ticket;
+            pushActiveMenu(Menu_Shop_Weapon_Select_Ticket, null);
+        }
+
+        private void showAvatarShop()
+        {
+            pushActiveMenu(Menu_Shop_Avatar, null);
+            DisplayAvatarListMenu.createAvatarList(UniqueComponent<gv>.Instance.PossessionAvatarList).Subscribe().AddTo(this);
+        }
+
+        private void showZCoinShop()
+        {
+            pushActiveMenu(Menu_Shop_ZCoin, null);
+        }
+
+        private void showVaccineShop()
+        {
+            pushActiveMenu(Menu_Shop_Vaccine, null);
+        }
+
+        private void showSCTShop()
+        {
+            pushActiveMenu(Menu_Shop_Specified_Commercial_Transaction, null);
+        }
+
+        // --- Mission start and matchmaking
+
+        private void showMenuMissionSelectPartnerFriend(bool isReselect)
+        {
+            showPartners(Popup_Mission_Friend_Select, GameRoomQuery.getUsersFriendIds());
+        }
+
+        private void showMenuMissionSelectPartnerTeam(bool isReselect)
+        {
+            showPartners(Popup_Mission_Team_Partner_Select, GameRoomQuery.getUsersTeamMemberIds());
+        }
+
+        private void showPartners(string popupName, long[] userIds)
+        {
+            SpecifiedUserIds = userIds;
+            EtcHelper.destroyAllChildsForNodeRoot(PartnerNodeRoot);
+            foreach (long userId in userIds)
+            {
+                addNode(PartnerNodeRoot, userId.ToString(), userId.ToString());
+            }
+            showPopupWindow(popupName);
+        }
+
+        private void startSelectedMission()
+        {
+            if (GameSettings.IsChoosePlayingStorySingle)
+            {
+                onClickMissionSingle();
+            }
+            else
+            {
+                onClickMissionMultiAnyone();
+            }
+        }
+
+        /// <summary>
+        /// Single play: an offline connection and a room of its own.
+        /// </summary>
+        private void onClickMissionSingle()
+        {
+            SharedMasterServerConnection.reserveOfflineMode();
+            startMission(() => PhotonNetwork.CreateRoom(null, missionRoomOptions(false), GameRoomQuery.SingleGameLobby));
+        }
+
+        /// <summary>
+        /// Joins an invited room of the mission created by one of the specified players, else creates one.
+        /// </summary>
+        private void onClickMissionMultiSpecify()
+        {
+            long[] userIds = SpecifiedUserIds ?? GameRoomQuery.getUsersFriendIds();
+            startMission(() => (userIds.Length > 0 && PhotonNetwork.JoinRandomRoom(null, 0, MatchmakingMode.FillRoom, GameRoomQuery.WorldLobby,
+                    missionFilter(true).Append(" AND ").appendRoomCreatorQueryExpression(userIds).ToString()))
+                || PhotonNetwork.CreateRoom(null, missionRoomOptions(true), GameRoomQuery.WorldLobby));
+        }
+
+        /// <summary>
+        /// Joins an open room of the mission for the player's rank, else creates one.
+        /// </summary>
+        private void onClickMissionMultiAnyone()
+        {
+            startMission(() => PhotonNetwork.JoinRandomRoom(null, 0, MatchmakingMode.FillRoom, GameRoomQuery.WorldLobby,
+                    missionFilter(false).Append(" AND ").appendRoomRankQueryExpression(userRank()).ToString())
+                || PhotonNetwork.CreateRoom(null, missionRoomOptions(false), GameRoomQuery.WorldLobby));
+        }
+
+        private static int userRank()
+        {
+            return (int)UniqueComponent<gv>.Instance.user.Class;
+        }
+
+        private StringBuilder missionFilter(bool invited)
+        {
+            return new StringBuilder().appendRoomMissionQueryExpression(new[] { SelectedMissionId })
+                .Append(" AND ").appendRoomInvitedQueryExpression(invited);
+        }
+
+        private RoomOptions missionRoomOptions(bool invited)
+        {
+            return new RoomOptions
+            {
+                CustomRoomProperties = GameRoomQuery.makeRoomProps(SelectedMissionId, invited, UniqueComponent<gv>.Instance.user.Id, userRank()),
+                CustomRoomPropertiesForLobby = GameRoomQuery.makeRoomPropsForLobby()
+            };
+        }
+
+        /// <summary>
+        /// Connects, enters the room, then loads the mission; a failed connection or room call shows the error.
+        /// </summary>
+        private void startMission(Func<bool> enterRoom)
+        {
+            if (MissionConnection != null)
+            {
+                MissionConnection.Dispose();
+            }
+            var connection = new SharedMasterServerConnection();
+            connection.Subscribe(state =>
+                {
+                    if (state == SharedMasterServerConnection.State.Connected && enterRoom())
+                    {
+                        MissionConnection = connection.AddTo(SceneCoordinator.Instance);
+                        SceneCoordinator.Instance.changeScene(Game_Main_Scene, null);
+                    }
+                    else
+                    {
+                        connection.Dispose();
+                        MissionSingleStartButton.interactable = true;
+                        showError();
+                    }
+                })
+                .AddTo(this);
+        }
+        #endregion
 	}
 
 }

@@ -36,6 +36,7 @@ namespace Renlenia.Tests
 
             SceneManager.LoadScene("Blank");
             Assert.Equal(unloads + 1, Resources.UnloadCount);
+            Engine.Step();
             Engine.Advance(0.45f);
             Assert.Equal("Blank", SceneManager.GetActiveScene().name);
             Engine.Advance(0.05f);
@@ -52,6 +53,7 @@ namespace Renlenia.Tests
             var coordinator = SceneCoordinator.Instance;
 
             SceneManager.LoadScene("Caution");
+            Engine.Step();
             Engine.Advance(1.9f);
             Assert.Equal("Caution", SceneManager.GetActiveScene().name);
             Engine.Advance(0.1f);

@@ -1,0 +1,64 @@
+// What the screen shows, read as lines: the scene, the views (Menu_ and Popup_ objects) that are on, the
+// texts, controls and lights of the live objects, message boxes, the addresses opened, the ads shown,
+// and what the game server stand-in was asked.
+using System.Collections.Generic;
+using System.Linq;
+using Davinci.Unity.Utils;
+using Renlenia;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+namespace Example
+{
+    public class Screen
+    {
+        private readonly Stubs.GameServer server;
+
+        public Screen(Stubs.GameServer server)
+        {
+            this.server = server;
+        }
+
+        public SortedDictionary<string, string> Read()
+        {
+            var lines = new SortedDictionary<string, string> { { "scene", SceneManager.GetActiveScene().name } };
+            foreach (var go in Engine.AllObjects.Where(x => x.activeInHierarchy))
+            {
+                if (go.name.StartsWith("Menu_") || go.name.StartsWith("Popup_"))
+                {
+                    lines["view " + go.name] = "on";
+                }
+                foreach (var c in go.GetComponents<Component>())
+                {
+                    var text = c as Text;
+                    var input = c as InputField;
+                    var selectable = c as Selectable;
+                    var light = c as Light;
+                    if (text != null && !string.IsNullOrEmpty(text.text)) lines["text " + go.name] = text.text;
+                    if (input != null) lines["input " + go.name] = input.text;
+                    if (c is Toggle) lines["toggle " + go.name] = ((Toggle)c).isOn ? "on" : "off";
+                    if (selectable != null && !selectable.interactable) lines["unusable " + go.name] = "yes";
+                    if (light != null) lines["light " + go.name] = string.Format("range {0} angle {1} intensity {2}", light.range, light.spotAngle, light.intensity);
+                }
+            }
+            foreach (var box in Engine.AllObjects.SelectMany(x => x.GetComponents<MessageBox>()).Where(x => x.IsShown))
+            {
+                lines["message box"] = box.Title + " / " + box.Message;
+            }
+            var player = Object.FindObjectOfType<gv>();
+            if (player != null && player.user.UserName != null)
+            {
+                lines["player"] = string.Format("{0} {1} class {2}, {3} friends, {4} gifts, avatar {5}", player.user.Id, player.user.UserName,
+                    player.user.Class, player.FriendList.Count, player.UserGiftList.Count, player.user.EquippedAvatarId);
+            }
+            var urls = Application.OpenedUrls.ToList();
+            for (var i = 0; i < urls.Count; i++) lines["opened url " + (i + 1)] = urls[i];
+            var ads = UnityEngine.Advertisements.Advertisement.Shown.ToList();
+            for (var i = 0; i < ads.Count; i++) lines["ad shown " + (i + 1)] = ads[i];
+            var requests = server.Requests.ToList();
+            for (var i = 0; i < requests.Count; i++) lines["server got " + (i + 1) + " " + requests[i].Path] = requests[i].Body;
+            return lines;
+        }
+    }
+}
