@@ -19,6 +19,7 @@ namespace Example
             {
                 player.setCurrentPhase(pp);
                 var type = (Type)player.getPhaseType(pp);
+                Console.WriteLine("phase {0} ({1})", pp.name, type);
                 switch (type)
                 {
                     case Type.Wait: Engine.Advance(player.getWaitTime(pp)); break;
@@ -39,7 +40,6 @@ namespace Example
                     case Type.Kill_Target_Zombie: Console.WriteLine("  target killed " + player.isTargetKilled(pp)); break;
                     case Type.Clear: player.clearMission(); break;
                 }
-                Console.WriteLine("phase {0} ({1})", pp.name, type);
                 if (!player.canTransitionNextPhase(pp))
                 {
                     Console.WriteLine("  waits: the phase's targets are not killed");

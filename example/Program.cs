@@ -72,12 +72,21 @@ namespace Example
             {
                 Console.WriteLine("- " + key);
             }
+            if (after.Count == before.Count && after.All(x => before.ContainsKey(x.Key) && before[x.Key] == x.Value))
+            {
+                Console.WriteLine("(no change)");
+            }
         }
 
         private static void Command(string[] words)
         {
             var arg = words.Length > 1 ? words[1] : string.Empty;
             var rest = words.Length > 2 ? words[2] : string.Empty;
+            if (new[] { "click", "type", "toggle", "answer", "phase" }.Contains(words[0]))
+            {
+                // A touch lands in the engine's next frame, after the new scene's objects have started.
+                Engine.Step();
+            }
             switch (words[0])
             {
                 case "load":

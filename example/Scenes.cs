@@ -33,8 +33,13 @@ namespace Example
         /// <summary>A MainMenu with every serialized field filled; Menus and Popups are named after its Menu_ and Popup_ constants.</summary>
         public static MainMenu BuildMainMenu()
         {
+            // Event banners are art: each event the player has gets a blank placeholder.
+            foreach (var gameEvent in Davinci.Unity.Utils.UniqueComponent<gv>.Instance.EventList)
+            {
+                Resources.Register("Banner/" + gameEvent.EventBannerId, new Sprite { name = gameEvent.EventBannerId });
+            }
             var menu = new GameObject("MainMenu").AddComponent<MainMenu>();
-            var constants = typeof(MainMenu).GetFields(BindingFlags.NonPublic | BindingFlags.Static).Where(f => f.IsLiteral).Select(f => (string)f.GetValue(null)).ToList();
+            var constants = typeof(MainMenu).GetFields(BindingFlags.NonPublic | BindingFlags.Static).Where(f => f.IsLiteral && f.FieldType == typeof(string)).Select(f => (string)f.GetValue(null)).ToList();
             foreach (var field in typeof(MainMenu).GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public)
                          .Where(f => f.IsDefined(typeof(SerializeField))).OrderBy(f => f.Name == "Menus" || f.Name == "Popups"))
             {
@@ -78,6 +83,9 @@ namespace Example
             if (type == typeof(UnityEngine.UI.Button))
             {
                 go.AddComponent<UnityEngine.UI.Image>();
+                var label = new GameObject(name + "Label");
+                label.transform.SetParent(go.transform);
+                label.AddComponent<UnityEngine.UI.Text>();
             }
             return go.AddComponent(type);
         }

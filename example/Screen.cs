@@ -23,6 +23,11 @@ namespace Example
         public SortedDictionary<string, string> Read()
         {
             var lines = new SortedDictionary<string, string> { { "scene", SceneManager.GetActiveScene().name } };
+            foreach (var go in Engine.AllObjects.Where(x => !x.activeSelf && !x.name.StartsWith("Menu_") && !x.name.StartsWith("Popup_")
+                                                              && (x.transform.parent == null || x.transform.parent.gameObject.activeInHierarchy)))
+            {
+                lines["hidden " + go.name] = "yes";
+            }
             foreach (var go in Engine.AllObjects.Where(x => x.activeInHierarchy))
             {
                 if (go.name.StartsWith("Menu_") || go.name.StartsWith("Popup_"))
@@ -39,6 +44,7 @@ namespace Example
                     if (input != null) lines["input " + go.name] = input.text;
                     if (c is Toggle) lines["toggle " + go.name] = ((Toggle)c).isOn ? "on" : "off";
                     if (selectable != null && !selectable.interactable) lines["unusable " + go.name] = "yes";
+                    if (c is Image && ((Image)c).sprite != null) lines["image " + go.name] = ((Image)c).sprite.name;
                     if (light != null) lines["light " + go.name] = string.Format("range {0} angle {1} intensity {2}", light.range, light.spotAngle, light.intensity);
                 }
             }
@@ -52,6 +58,10 @@ namespace Example
                 lines["player"] = string.Format("{0} {1} class {2}, {3} friends, {4} gifts, avatar {5}", player.user.Id, player.user.UserName,
                     player.user.Class, player.FriendList.Count, player.UserGiftList.Count, player.user.EquippedAvatarId);
             }
+            lines["photon"] = PhotonNetwork.connectionStateDetailed.ToString();
+            if (PhotonNetwork.room != null) lines["room"] = PhotonNetwork.room.ToString();
+            var join = PhotonNetwork.Requests.LastOrDefault(r => r.SqlLobbyFilter != null);
+            if (join != null) lines["room filter asked"] = join.Operation + " " + join.SqlLobbyFilter;
             var urls = Application.OpenedUrls.ToList();
             for (var i = 0; i < urls.Count; i++) lines["opened url " + (i + 1)] = urls[i];
             var ads = UnityEngine.Advertisements.Advertisement.Shown.ToList();

@@ -353,7 +353,7 @@ namespace Renlenia.Tests
             Click("ClassMissionButton");
             Assert.Equal(new[] { "Menu_Mission_Class_Mission" }, Views());
             Assert.Equal(first, F<Text>("ClassMissionClassDownTimeText").text);
-            Engine.Advance(1);
+            Engine.Advance(2);
             Assert.Equal(shown, F<Text>("ClassMissionClassDownTimeText").text);
             Assert.Equal(label, F<Text>("ClassMissionClassDownTimeLabelText").gameObject.activeSelf);
             Click("ClassMissionClassUpButton");

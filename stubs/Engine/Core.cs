@@ -346,7 +346,7 @@ namespace UnityEngine
         {
             for (var i = 0; i < frames; i++)
             {
-                Time.frameCount++;
+                // New objects start at the time their scene came up, then the frame's time passes.
                 foreach (var b in Live().Where(b => !b.Started).ToList())
                 {
                     if (IsRunning(b) && !b.Started)
@@ -355,6 +355,7 @@ namespace UnityEngine
                         b.Call("Start");
                     }
                 }
+                Time.frameCount++;
                 foreach (var b in Live().Where(b => b.Started).ToList())
                 {
                     if (IsRunning(b))
