@@ -33,10 +33,13 @@ namespace Example
         /// <summary>A MainMenu with every serialized field filled; Menus and Popups are named after its Menu_ and Popup_ constants.</summary>
         public static MainMenu BuildMainMenu()
         {
-            // Event banners are art: each event the player has gets a blank placeholder.
+            // Event banners are art: each event the player has gets a blank placeholder, unless the host has its banner.
             foreach (var gameEvent in Davinci.Unity.Utils.UniqueComponent<gv>.Instance.EventList)
             {
-                Resources.Register("Banner/" + gameEvent.EventBannerId, new Sprite { name = gameEvent.EventBannerId });
+                if (Resources.Load<Sprite>("Banner/" + gameEvent.EventBannerId) == null)
+                {
+                    Resources.Register("Banner/" + gameEvent.EventBannerId, new Sprite { name = gameEvent.EventBannerId });
+                }
             }
             var menu = new GameObject("MainMenu").AddComponent<MainMenu>();
             var constants = typeof(MainMenu).GetFields(BindingFlags.NonPublic | BindingFlags.Static).Where(f => f.IsLiteral && f.FieldType == typeof(string)).Select(f => (string)f.GetValue(null)).ToList();

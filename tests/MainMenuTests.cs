@@ -46,31 +46,8 @@ namespace Renlenia.Tests
             return new gv.Friend { UserInfo = new gv.UserInfo { Id = id, UserName = "u" + id, Rank = rank }, Status = status, ReliefState = relief };
         }
 
-        /// <summary>A MainMenu as a scene holds it: an object with a component of each field's type, Menus and Popups named after the constants.</summary>
-        internal static MainMenu Build()
-        {
-            var built = new GameObject("MainMenu").AddComponent<MainMenu>();
-            var names = typeof(MainMenu).GetFields(Any).Where(f => f.IsLiteral && f.FieldType == typeof(string)).Select(f => (string)f.GetValue(null)).ToList();
-            Func<string, Type, object> make = (name, type) => type == typeof(Sprite) ? new Sprite { name = name }
-                : type == typeof(GameObject) ? new GameObject(name) : (object)new GameObject(name).AddComponent(type);
-            foreach (var f in typeof(MainMenu).GetFields(Any).Where(f => f.IsDefined(typeof(SerializeField))))
-            {
-                Type t = f.FieldType, element = t.IsArray ? t.GetElementType() : t.IsGenericType ? t.GetGenericArguments()[0] : null;
-                IList list = element == null ? null : t.IsArray ? (IList)Array.CreateInstance(element, 1) : (IList)Activator.CreateInstance(t);
-                if (f.Name == "Menus" || f.Name == "Popups")
-                    f.SetValue(built, names.Where(n => n.StartsWith(f.Name.TrimEnd('s') + "_")).Select(n => new GameObject(n)).ToArray());
-                else if (list == null)
-                    f.SetValue(built, make(f.Name, t));
-                else
-                {
-                    if (t.IsArray) list[0] = make(f.Name, element); else list.Add(make(f.Name, element));
-                    f.SetValue(built, list);
-                }
-            }
-            new GameObject("Label").AddComponent<Text>().transform.SetParent(Get<Button>(built, "EquippedChange").transform);
-            Get<Button>(built, "ToCaEvent").gameObject.AddComponent<Image>();
-            return built;
-        }
+        /// <summary>A MainMenu as the host's scene holds it.</summary>
+        internal static MainMenu Build() { return Example.Scenes.BuildMainMenu(); }
 
         internal static T Get<T>(object target, string field) { return (T)target.GetType().GetField(field, Any).GetValue(target); }
 
