@@ -54,7 +54,7 @@ public class ServerTests : IDisposable
     [Theory]
     [InlineData("/Loginv2")]
     [InlineData("/Loginv3")]
-    public void loginRequestPostsSessionIdAndSocialIdAndDevice(string path)
+    public void LoginRequestPostsSessionIdAndSocialIdAndDevice(string path)
     {
         UniqueComponent<gv>.Instance.SessionId = "s-1";
         HttpRequest request = path == "/Loginv2" ? (HttpRequest)new Loginv2Request("social-1") : new Loginv3Request("social-1");
@@ -80,7 +80,7 @@ public class ServerTests : IDisposable
     }
 
     [Fact]
-    public void titleLogsInKeepsThePlayerInGvAndOpensMainMenu()
+    public void TitleLogsInKeepsThePlayerInGvAndOpensMainMenu()
     {
         server.Reply("/Loginv3", Login_Reply);
         startTitle();
@@ -105,7 +105,7 @@ public class ServerTests : IDisposable
     }
 
     [Fact]
-    public void titleShowsAFailedLoginAndStays()
+    public void TitleShowsAFailedLoginAndStays()
     {
         server.Fail("/Loginv3", 9);
         startTitle();
@@ -116,7 +116,7 @@ public class ServerTests : IDisposable
     }
 
     [Fact]
-    public void launchReadsItsBundles()
+    public void LaunchReadsItsBundles()
     {
         var response = new LaunchResponse(fetch("/Launch",
             "{\"AssetBundle\":[" + string.Format(Bundle, 1, 4294967295) + "," + string.Format(Bundle, 2, 12) + "]}"));
@@ -129,7 +129,7 @@ public class ServerTests : IDisposable
     }
 
     [Fact]
-    public void weaponSlotResetReadsWeaponAndVaccineAndFailsWithoutVaccine()
+    public void WeaponSlotResetReadsWeaponAndVaccineAndFailsWithoutVaccine()
     {
         var response = new InitWeaponSlotResetCountResponse(fetch("/InitWeaponSlotResetCount", "{" + Weapon_Data + ",\"Vaccine\":30}"));
         Assert.Equal(30, response.Vaccine);
@@ -140,7 +140,7 @@ public class ServerTests : IDisposable
     }
 
     [Fact]
-    public void errorReplyThrowsDavinciExceptionWithItsCode()
+    public void ErrorReplyThrowsDavinciExceptionWithItsCode()
     {
         server.Fail("/Launch", 42);
         var e = Assert.Throws<DavinciException>(() => new LaunchResponse(new WWW(server.Url + "/Launch")));
@@ -152,7 +152,7 @@ public class ServerTests : IDisposable
     [InlineData(ErrorCode.User_Not_Found, typeof(UserNotFoundException))]
     [InlineData(ErrorCode.Already_Invite_Complete, typeof(AlreadyInviteCompleteException))]
     [InlineData(ErrorCode.Already_Friend, typeof(DavinciException))]
-    public void webApiTurnsTypedCodesIntoTheirExceptions(int code, Type expected)
+    public void WebApiTurnsTypedCodesIntoTheirExceptions(int code, Type expected)
     {
         server.Fail("/CompleteRewardCode", code);
         Exception error = null;
