@@ -15,7 +15,7 @@ namespace Example
     public static class Program
     {
         private const string Help = "commands: load SCENE | click BUTTON | type INPUT TEXT | toggle TOGGLE on|off | answer CHOICE | " +
-                                    "set OBJECT.FIELD VALUE | wait SECONDS | phase | show | quit";
+                                    "set OBJECT.FIELD VALUE | wait SECONDS | phase | gizmos [SELECTED] | show | quit";
 
         public static void Main(string[] args)
         {
@@ -122,6 +122,12 @@ namespace Example
                     break;
                 case "wait":
                     Engine.Advance(float.Parse(arg, CultureInfo.InvariantCulture));
+                    break;
+                case "gizmos":
+                    // What the editor draws, with the named object selected.
+                    Gizmos.Drawn.Clear();
+                    Engine.DrawGizmos(Engine.AllObjects.FirstOrDefault(x => x.name == arg));
+                    Gizmos.Drawn.ForEach(call => Console.WriteLine("  " + call));
                     break;
                 case "phase":
                     PhaseRunner.Walk();

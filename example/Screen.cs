@@ -44,6 +44,10 @@ namespace Example
                     if (input != null) lines["input " + go.name] = input.text;
                     if (c is Toggle) lines["toggle " + go.name] = ((Toggle)c).isOn ? "on" : "off";
                     if (selectable != null && !selectable.interactable) lines["unusable " + go.name] = "yes";
+                    var fsm = c as PlayMakerFSM;
+                    if (fsm != null && fsm.Variables.Count > 0) lines["fsm " + go.name + " " + fsm.FsmName] = string.Join(", ", fsm.Variables.Select(v => v.Key + "=" + v.Value));
+                    var mission = c as GameController;
+                    if (mission != null) lines["mission"] = string.Format("level {0}, text {1}, cleared {2}", mission.MissionLevel, mission.PhaseText, mission.IsMissionCleared);
                     if (c is Image && ((Image)c).sprite != null) lines["image " + go.name] = ((Image)c).sprite.name;
                     if (light != null) lines["light " + go.name] = string.Format("range {0} angle {1} intensity {2}", light.range, light.spotAngle, light.intensity);
                 }
