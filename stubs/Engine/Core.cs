@@ -267,8 +267,8 @@ namespace UnityEngine
 
         internal GameObject Clone(Transform parent)
         {
-            var copy = new GameObject(name) { tag = tag, active = active };
-            copy.Engine_Hold();
+            // Held until its components and children are copied, then woken as one.
+            var copy = new GameObject(name) { tag = tag, active = active, Holding = true };
             copy.transform.position = transform.position;
             copy.transform.rotation = transform.rotation;
             copy.transform.SetParent(parent);
@@ -293,7 +293,7 @@ namespace UnityEngine
             {
                 child.gameObject.Clone(copy.transform);
             }
-            copy.holding = false;
+            copy.Holding = false;
             if (parent == null || copy.activeInHierarchy)
             {
                 Engine.Awake(copy);
@@ -301,11 +301,7 @@ namespace UnityEngine
             return copy;
         }
 
-        private bool holding;
-
-        private void Engine_Hold() { holding = true; }
-
-        internal bool Holding { get { return holding; } }
+        internal bool Holding;
     }
 
     /// <summary>The frame driver: it plays the engine's loop in fixed frames of 1/60 s, so nothing sleeps.</summary>
