@@ -14,8 +14,6 @@ namespace UnityEngine
         public static int frameCount { get; internal set; }
 
         public static float time { get { return frameCount * Engine.FrameTime; } }
-
-        public static float deltaTime { get { return Engine.FrameTime; } }
     }
 
     public class Light : Behaviour
@@ -179,8 +177,6 @@ namespace UnityEngine
         public string text { get; private set; }
 
         public string error { get; private set; }
-
-        public bool isDone { get { return true; } }
     }
 }
 

@@ -128,15 +128,11 @@ namespace UniRx
 
         public static IObservable<R> SelectMany<T, R>(this IObservable<T> source, Func<T, IObservable<R>> selector) { return Rx.SelectMany(source, selector); }
 
-        public static IObservable<R> SelectMany<T, R>(this IObservable<T> source, IObservable<R> other) { return Rx.SelectMany(source, _ => other); }
-
         public static IObservable<T> First<T>(this IObservable<T> source) { return Rx.Take(source, 1); }
 
         public static IObservable<T> Do<T>(this IObservable<T> source, Action<T> onNext) { return Rx.Do(source, onNext); }
 
         public static IObservable<T> Do<T>(this IObservable<T> source, Action<T> onNext, Action<Exception> onError) { return Rx.Do(source, onNext, onError); }
-
-        public static IObservable<Unit> AsUnitObservable<T>(this IObservable<T> source) { return Rx.Select(source, _ => Unit.Default); }
 
         public static IObservable<Unit> WhereIsTrue(this IObservable<bool> source)
         {
