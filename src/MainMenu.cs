@@ -6,6 +6,7 @@ namespace Renlenia
 	using System;
 	using System.Collections.Generic;
 	using UniRx;
+	using UniRx.Triggers;
 	using UnityEngine;
 	using UnityEngine.SceneManagement;
 	using UnityEngine.UI;
@@ -2342,6 +2343,7 @@ namespace Renlenia
             click(MissionRankingButton, onClickMenuMissionRanking);
             click(RankingMissionRankingButton, onClickRegularMissionRanking);
             click(EventRankingButton, onClickEventRanking);
+            EventRanking.OnClickAsObservable().Do(_ => pushActiveMenu(Menu_Ranking, null)).Subscribe(onClickEventRanking).AddTo(this);
             click(TrophyRankingButton, onClickTrophyRanking);
             TrophyButton.OnClickAsObservable().Do(onBeforeShowMenuTrophy)
                 .SelectMany(x => catchError(getTrophyInfo(x))).Subscribe(onShowMenuTrophy).AddTo(this);
@@ -2456,6 +2458,7 @@ namespace Renlenia
         private void changeActiveMenu(string menuName, Action onShown)
         {
             MenuStack.Clear();
+            WeaponSelectMenu.IsBuyWeapon = false;
             showMenu(menuName, onShown);
         }
 
@@ -2479,6 +2482,10 @@ namespace Renlenia
         {
             if (MenuStack.Count > 0)
             {
+                if (ActiveMenu.name == Menu_Shop_Buy_Weapon)
+                {
+                    WeaponSelectMenu.IsBuyWeapon = false;
+                }
                 ActiveMenu.SetActive(false);
                 ActiveMenu = MenuStack.Pop();
                 ActiveMenu.SetActive(true);
@@ -2864,6 +2871,7 @@ namespace Renlenia
 
         /// <summary>
         /// Connects, enters the room, then loads the mission; a failed connection or room call shows the error.
+        /// A connection that is not kept as MissionConnection is let go when the menu goes.
         /// </summary>
         private void startMission(Func<bool> enterRoom)
         {
@@ -2872,6 +2880,7 @@ namespace Renlenia
                 MissionConnection.Dispose();
             }
             var connection = new SharedMasterServerConnection();
+            this.OnDestroyAsObservable().Where(_ => MissionConnection != connection).Subscribe(_ => connection.Dispose());
             connection.Subscribe(state =>
                 {
                     if (state == SharedMasterServerConnection.State.Connected && enterRoom())

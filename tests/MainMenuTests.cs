@@ -268,6 +268,10 @@ namespace Renlenia.Tests
             Click("EventRankingButton");
             Assert.Contains(@"""EventRanking""", server.Requests.Last().Body);
             Assert.Equal("1 u3 50", F<GameObject>("RankingMemberNodeRoot").transform.GetChild(0).GetComponent<Text>().text);
+            Click("Mission");
+            Click("EventRanking");
+            Assert.Equal(new[] { "Menu_Ranking" }, Views());
+            Assert.Equal(2, server.Requests.Count(r => r.Body.Contains(@"""EventRanking""")));
             Click("EventRankingReward");
             Click("EventToRankingRewardButton");
             Assert.Equal(new[] { "i9" }, Rows("RankingNodeRoot"));
@@ -375,6 +379,9 @@ namespace Renlenia.Tests
             Assert.Equal(new[] { "Menu_Weapon_Detail" }, Views());
             Click("CommonReturn");
             Assert.Equal(new[] { "Menu_Shop_Buy_Weapon" }, Views());
+            Click("CommonReturn");
+            Click("FilterWeaponButton");
+            Assert.Equal(new[] { "w1" }, Rows("WeaponSelectMenu"));
         }
 
         [Fact]
@@ -452,10 +459,15 @@ namespace Renlenia.Tests
 
             PhotonNetwork.Reset();
             Start();
+            Click("MissionMultiAnyoneStartButton");
             var anyone = StartMission("MissionMultiAnyoneStartButton");
             Assert.Equal("CreateRoom", anyone.Operation);
             Assert.Equal(new object[] { "M\"1", "False", 7L, 1 }, new[] { "C0", "C1", "C2", "C3" }.Select(k => PhotonNetwork.room.CustomProperties[k]));
             Assert.Equal(new[] { "C0", "C1", "C2", "C3" }, anyone.Options.CustomRoomPropertiesForLobby);
+            // The second tap's connection went with the menu, so the next start connects again.
+            Start();
+            StartMission("MissionSingleStartButton");
+            Assert.Equal("singleGameLobby", PhotonNetwork.room.Lobby.Name);
         }
     }
 }

@@ -130,7 +130,7 @@ namespace UnityEngine
 
         public static string deviceName { get { return Environment.MachineName; } }
 
-        public static string deviceUniqueIdentifier { get { return Environment.MachineName.GetHashCode().ToString("x8"); } }
+        public static string deviceUniqueIdentifier { get { return Convert.ToHexString(System.Security.Cryptography.MD5.HashData(Encoding.UTF8.GetBytes(Environment.MachineName))).ToLowerInvariant(); } }
 
         public static string operatingSystem { get { return Environment.OSVersion.VersionString; } }
 
