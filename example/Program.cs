@@ -64,15 +64,10 @@ namespace Example
                 Console.WriteLine("! " + e.GetType().Name + ": " + e.Message);
             }
             var after = screen.Read();
-            foreach (var entry in after.Where(x => !before.ContainsKey(x.Key) || before[x.Key] != x.Value))
-            {
-                Console.WriteLine("+ {0}: {1}", entry.Key, entry.Value);
-            }
-            foreach (var key in before.Keys.Where(k => !after.ContainsKey(k)))
-            {
-                Console.WriteLine("- " + key);
-            }
-            if (after.Count == before.Count && after.All(x => before.ContainsKey(x.Key) && before[x.Key] == x.Value))
+            var changes = after.Where(x => !before.ContainsKey(x.Key) || before[x.Key] != x.Value).Select(x => "+ " + x.Key + ": " + x.Value)
+                .Concat(before.Keys.Where(k => !after.ContainsKey(k)).Select(k => "- " + k)).ToList();
+            changes.ForEach(Console.WriteLine);
+            if (changes.Count == 0)
             {
                 Console.WriteLine("(no change)");
             }

@@ -2439,20 +2439,6 @@ namespace Renlenia
             UniqueComponent<MessageBox>.Instance.confirm("@TEXT_267@", "@TEXT_181@", null);
         }
 
-        /// <summary>
-        /// A list row: a child object of the root, named by its item, with its text.
-        /// </summary>
-        private static GameObject addNode(GameObject root, string name, string text)
-        {
-            var node = new GameObject(name);
-            node.transform.SetParent(root.transform);
-            if (text != null)
-            {
-                node.AddComponent<Text>().text = text;
-            }
-            return node;
-        }
-
         // --- Navigation: the objects of Menus and Popups are found by name.
 
         private void changeActiveMenu(string menuName, Action onShown)
@@ -2625,7 +2611,7 @@ namespace Renlenia
             {
                 foreach (GetRankingDataResponse.RankingParam rank in response.Ranking.Skip(RankingStartIndex))
                 {
-                    addNode(RankingMemberNodeRoot, rank.UserId.ToString(), string.Format("{0} {1} {2}", rank.Rank, rank.UserName, rank.Score));
+                    EtcHelper.addNode(RankingMemberNodeRoot, rank.UserId.ToString(), string.Format("{0} {1} {2}", rank.Rank, rank.UserName, rank.Score));
                 }
             }
         }
@@ -2636,7 +2622,7 @@ namespace Renlenia
             EtcHelper.destroyAllChildsForNodeRoot(TrophyNodeRoot);
             foreach (GetTrophyInfoResponse.TrophyDataParam trophy in UniqueComponent<gv>.Instance.TrophyAchievedData)
             {
-                addNode(TrophyNodeRoot, trophy.TrophyId, null).AddComponent<Toggle>().isOn = trophy.IsAchieved;
+                EtcHelper.addNode(TrophyNodeRoot, trophy.TrophyId, null).AddComponent<Toggle>().isOn = trophy.IsAchieved;
             }
         }
 
@@ -2704,7 +2690,7 @@ namespace Renlenia
             EtcHelper.destroyAllChildsForNodeRoot(FriendNodeRoot);
             foreach (gv.Friend friend in friends.Where(f => f.Status == status))
             {
-                addNode(FriendNodeRoot, friend.UserInfo.Id.ToString(), friend.UserInfo.UserName);
+                EtcHelper.addNode(FriendNodeRoot, friend.UserInfo.Id.ToString(), friend.UserInfo.UserName);
             }
         }
 
@@ -2739,7 +2725,7 @@ namespace Renlenia
             EtcHelper.destroyAllChildsForNodeRoot(WeaponSelectMenu.gameObject);
             foreach (gv.UserWeapon weapon in weapons)
             {
-                addNode(WeaponSelectMenu.gameObject, weapon.WeaponId, weapon.WeaponId);
+                EtcHelper.addNode(WeaponSelectMenu.gameObject, weapon.WeaponId, weapon.WeaponId);
             }
         }
 
@@ -2802,7 +2788,7 @@ namespace Renlenia
             EtcHelper.destroyAllChildsForNodeRoot(PartnerNodeRoot);
             foreach (long userId in userIds)
             {
-                addNode(PartnerNodeRoot, userId.ToString(), userId.ToString());
+                EtcHelper.addNode(PartnerNodeRoot, userId.ToString(), userId.ToString());
             }
             showPopupWindow(popupName);
         }

@@ -62,8 +62,7 @@ namespace Renlenia
             AvatarNode select = null;
             foreach (gv.UserAvatar userAvatar in avatars)
             {
-                var go = new GameObject(userAvatar.AvatarId);
-                go.transform.SetParent(transform);
+                var go = EtcHelper.addNode(gameObject, userAvatar.AvatarId, userAvatar.Name);
                 var node = go.AddComponent<AvatarNode>();
                 node.UserAvatar = userAvatar;
                 node.Avatar = new Avatar
@@ -71,7 +70,6 @@ namespace Renlenia
                     Id = userAvatar.AvatarId, Name = userAvatar.Name, Brand = userAvatar.Brand,
                     SpecialEffectTextId = userAvatar.SpecialEffectTextId
                 };
-                go.AddComponent<Text>().text = userAvatar.Name;
                 go.AddComponent<Button>().onClick.AddListener(() => SelectNode.Value = node);
                 if (select == null || node.Avatar.Id == selectId)
                 {
@@ -115,8 +113,7 @@ namespace Renlenia
 
         public static EventRankingRewardNode create(GameObject parent, int type, string name, int count, int rankFrom, int rankTo, string itemId)
         {
-            var go = new GameObject(itemId);
-            go.transform.SetParent(parent.transform);
+            var go = EtcHelper.addNode(parent, itemId, string.Format("{0}-{1} {2} {3}", rankFrom, rankTo, name, count));
             var node = go.AddComponent<EventRankingRewardNode>();
             node.Type = type;
             node.RewardName = name;
@@ -124,7 +121,6 @@ namespace Renlenia
             node.RankFrom = rankFrom;
             node.RankTo = rankTo;
             node.ItemId = itemId;
-            go.AddComponent<Text>().text = string.Format("{0}-{1} {2} {3}", rankFrom, rankTo, name, count);
             return node;
         }
     }

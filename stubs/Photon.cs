@@ -148,8 +148,6 @@ public static class PhotonNetwork
 
     public static Room room { get; private set; }
 
-    public static bool inRoom { get { return room != null; } }
-
     public static TypedLobby lobby { get; private set; }
 
     /// <summary>The rooms that the server stand-in holds; a host may add other players' rooms.</summary>
@@ -186,17 +184,6 @@ public static class PhotonNetwork
         }
     }
 
-    public static bool JoinLobby(TypedLobby typedLobby)
-    {
-        if (!canCallRoom("JoinLobby") || offline)
-        {
-            return false;
-        }
-        lobby = typedLobby ?? TypedLobby.Default;
-        connectionStateDetailed = PeerState.JoinedLobby;
-        return true;
-    }
-
     public static bool CreateRoom(string roomName, RoomOptions roomOptions, TypedLobby typedLobby)
     {
         var request = record("CreateRoom", roomName, typedLobby, null, null, roomOptions);
@@ -205,17 +192,6 @@ public static class PhotonNetwork
             return false;
         }
         join(create(request));
-        return true;
-    }
-
-    public static bool JoinOrCreateRoom(string roomName, RoomOptions roomOptions, TypedLobby typedLobby)
-    {
-        var request = record("JoinOrCreateRoom", roomName, typedLobby, null, null, roomOptions);
-        if (!canCallRoom(request.Operation))
-        {
-            return false;
-        }
-        join(Rooms.FirstOrDefault(r => !offline && r.Name == roomName && r.PlayerCount < max(r)) ?? create(request));
         return true;
     }
 

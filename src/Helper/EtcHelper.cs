@@ -1,6 +1,7 @@
 using System;
 using UniRx;
 using UnityEngine;
+using UnityEngine.UI;
 using Davinci.Unity.Utils;
 
 namespace Renlenia.Helper
@@ -18,6 +19,20 @@ namespace Renlenia.Helper
                     return process();
                 })
                 .Do(_ => UniqueComponent<NowLoading>.Instance.hide(), _ => UniqueComponent<NowLoading>.Instance.hide());
+        }
+
+        /// <summary>
+        /// A list row: a child object of the root, named by its item, with its text.
+        /// </summary>
+        public static GameObject addNode(GameObject root, string name, string text)
+        {
+            var node = new GameObject(name);
+            node.transform.SetParent(root.transform);
+            if (text != null)
+            {
+                node.AddComponent<Text>().text = text;
+            }
+            return node;
         }
 
         public static void destroyAllChildsForNodeRoot(GameObject nodeRoot)

@@ -345,7 +345,7 @@ namespace UnityEngine
                 // New objects start at the time their scene came up, then the frame's time passes.
                 foreach (var b in Live().Where(b => !b.Started).ToList())
                 {
-                    if (IsRunning(b) && !b.Started)
+                    if (IsRunning(b))
                     {
                         b.Started = true;
                         b.Call("Start");
