@@ -196,7 +196,7 @@ namespace Renlenia
 
         public bool isGoToNextPhaseWhenFaltered()
         {
-            return Param.Length == 0 ? false : bool.Parse(Param[1]);
+            return Param.Length < 2 ? false : bool.Parse(Param[1]);
         }
 
         public int getCountThresholdCheckBossHP()
@@ -373,19 +373,19 @@ namespace Renlenia
 
             Gizmos.color = Color.magenta;
             Gizmos.DrawSphere(transform.position, 0.2f);
-            drawMoveOrTurnPoint(this, this);
+            drawMoveOrTurnPoint(this, this, new HashSet<PhasingPoint>());
         }
 
         /// <summary>
-        /// Walks Next recursively through non-Move phases. Turn phases draw a direction ray and
-        /// keep walking, while a Move phase draws a line and ends that branch. All lines start at
-        /// this point's position.
+        /// Walks Next recursively through non-Move phases, each phase once. Turn phases draw a
+        /// direction ray and keep walking, while a Move phase draws a line and ends that branch.
+        /// All lines start at this point's position.
         /// </summary>
-        private void drawMoveOrTurnPoint(PhasingPoint from, PhasingPoint next)
+        private void drawMoveOrTurnPoint(PhasingPoint from, PhasingPoint next, HashSet<PhasingPoint> visited)
         {
             foreach (var nextPoint in next.Next)
             {
-                if (nextPoint == null)
+                if (nextPoint == null || !visited.Add(nextPoint))
                 {
                     continue;
                 }
@@ -397,11 +397,11 @@ namespace Renlenia
                 else if (nextPoint.Type == PhaseType.Turn)
                 {
                     drawTurnLine(nextPoint);
-                    drawMoveOrTurnPoint(from, nextPoint);
+                    drawMoveOrTurnPoint(from, nextPoint, visited);
                 }
                 else
                 {
-                    drawMoveOrTurnPoint(from, nextPoint);
+                    drawMoveOrTurnPoint(from, nextPoint, visited);
                 }
             }
         }

@@ -147,6 +147,7 @@ namespace Renlenia.Tests
             controller.IsFalteredInThisPhase = true;
 
             Assert.True(p.isFalteredInThisPhase(waiting.gameObject));
+            Assert.False(p.isFalteredInThisPhase(point("attackedOnly", PhasingPoint.PhaseType.Wait, "true").gameObject));
             Assert.False(p.isAttackedInThisPhase(waiting.gameObject));
             Assert.Equal("faltered", p.getNextPhase(waiting.gameObject).name);
             Assert.Equal("after", p.getNextPhase(waiting.gameObject).name);
@@ -194,7 +195,7 @@ namespace Renlenia.Tests
             turn.transform.position = new Vector3(2, 0, 0);
             move.transform.position = new Vector3(3, 0, 4);
             link(spawn, turn);
-            link(turn, move);
+            link(turn, move, link(point("back", PhasingPoint.PhaseType.Wait), turn));
             var generate = new GameObject("generate");
             generate.transform.SetParent(field.transform);
             generate.transform.position = new Vector3(9, 0, 0);
