@@ -2260,7 +2260,7 @@ namespace Renlenia
         private bool IsAlreadyShowBonusChanceNow = false;
 #endregion
 
-        #region 開始と画面遷移 (Start and the methods that the handlers of MainMenu.2.cs call)
+        #region 開始と画面遷移 (Start and the methods that the handlers of MainMenu.Handlers.cs call)
 
         /// <summary>
         /// Menus pushed under the active one, the latest on top; CommonReturn goes back to it.
@@ -2288,7 +2288,7 @@ namespace Renlenia
         private const string Movie_Ads_Placement_Id = "rewardedVideo";
 
         /// <summary>
-        /// Subscribes each handler of MainMenu.2.cs to its control (the README lists those left unwired).
+        /// Subscribes each handler of MainMenu.Handlers.cs to its control (the README lists those left unwired).
         /// </summary>
         private void Start()
         {
