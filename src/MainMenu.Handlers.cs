@@ -83,7 +83,7 @@ namespace Renlenia
 			onFriendReliefSendOrReceiveChange(count);
 		}
 
-		private IObservable<Unit> onClickMenuMissionAtnSee(Unit x)
+		private IObservable<Unit> onClickMenuMissionBonusChance(Unit x)
 		{
 			return showBonusChanceByMovieAdsPopupAsObservable(gv.MovieAdsType.MenuMission);
 		}
@@ -447,17 +447,17 @@ namespace Renlenia
 			;
 		}
 
-		private static void onClickCredit(Unit x)
+		private static void onClickLobi(Unit x)
 		{
 			LobiBridge.openLobi();
 		}
 
-		private static void onClickPurchase(Unit x)
+		private static void onClickLobiRec(Unit x)
 		{
 			Kayac.Lobi.SDK.LobiRecBridge.PresentLobiPlay();
 		}
 
-		private static void onFinishRecord(bool isOn)
+		private static void onChangeLobiRecEnable(bool isOn)
 		{
 			UniqueComponent<gv>.Instance.setEnableRecord(isOn);
 		}
@@ -521,7 +521,7 @@ namespace Renlenia
 			Application.OpenURL(GameConfig.Ca_Pixiv_Url);
 		}
 
-		private static void onClickDItl(Unit x)
+		private static void onClickLandalioHp(Unit x)
 		{
 			Application.OpenURL(GameConfig.Landalio_HP_Url);
 		}
@@ -586,7 +586,7 @@ namespace Renlenia
 		/// <summary>
 		/// This is the exact opposite of enableChangeAvatar.
 		/// </summary>
-		private static bool enableChangeAvatarFlag(AvatarNode x) {
+		private static bool isEquippedAvatar(AvatarNode x) {
 			return x.Avatar.Id.Equals (UniqueComponent<gv>.Instance.user.EquippedAvatarId);
 		}
 
@@ -676,7 +676,7 @@ namespace Renlenia
 			Clickguard.SetActive(false);
 		}
 
-		private void onClickFriendListFriend(Unit x)
+		private void onClickFriendListWaitAccept(Unit x)
 		{
 			SendReliefAllButton.interactable = false;
 
@@ -687,7 +687,7 @@ namespace Renlenia
 			Clickguard.SetActive(false);
 		}
 
-		private void onClickFriendListNewFriend(Unit x)
+		private void onClickFriendListHoldOtherRequest(Unit x)
 		{
 			SendReliefAllButton.interactable = false;
 
@@ -775,7 +775,7 @@ namespace Renlenia
 			showVaccineShop ();
 		}
 
-		private void onClickCoinShop(Unit x)
+		private void onClickSCTShop(Unit x)
 		{
 			showSCTShop ();
 		}

@@ -2330,7 +2330,7 @@ namespace Renlenia
 
             // Bonus chance
             BonusChanceOnMissionMenuButton.OnClickAsObservable().Where(canAchieveBonusChance)
-                .SelectMany(onClickMenuMissionAtnSee).Subscribe(onSuccessBonusChance).AddTo(this);
+                .SelectMany(onClickMenuMissionBonusChance).Subscribe(onSuccessBonusChance).AddTo(this);
 
             // Mission start, partners, rankings, trophies
             click(MissionSingleStartButton, onClickMissionSingleStart);
@@ -2360,10 +2360,10 @@ namespace Renlenia
             click(Inquiry, onClickMenuOtherInquiry);
             click(Credit, onClickMenuOtherCredit);
             click(Everyplay, onClickEveryplay);
-            click(ToLobi, onClickCredit);
-            click(ToLobiRec, onClickPurchase);
+            click(ToLobi, onClickLobi);
+            click(ToLobiRec, onClickLobiRec);
             LobiRecEnable.isOn = g.IsEnableRecord;
-            LobiRecEnable.OnValueChangedAsObservable().Subscribe(onFinishRecord).AddTo(this);
+            LobiRecEnable.OnValueChangedAsObservable().Subscribe(onChangeLobiRecEnable).AddTo(this);
             click(ToTwitter, onClickTwitter);
             click(ToFacebook, onClickFacebook);
 
@@ -2385,7 +2385,7 @@ namespace Renlenia
             click(ToCaHP, onClickCaHp);
             click(ToCaTwitter, onClickCaTwitter);
             click(ToCaPixiv, onClickCaPixiv);
-            click(ToCaDeinosHP, onClickDItl);
+            click(ToCaDeinosHP, onClickLandalioHp);
 
             // Avatars
             this.ObserveEveryValueChanged(_ => isEnableToChangeAvatarList(g.PossessionAvatarList)).SubscribeToInteractable(ChangeAvatar).AddTo(this);
@@ -2398,15 +2398,15 @@ namespace Renlenia
             Text equippedChangeLabel = EquippedChange.GetComponentsInChildren<Text>(true).FirstOrDefault();
             if (equippedChangeLabel != null)
             {
-                selected.Select(enableChangeAvatarFlag).Select(equipAvatarButtonText).SubscribeToText(equippedChangeLabel).AddTo(this);
+                selected.Select(isEquippedAvatar).Select(equipAvatarButtonText).SubscribeToText(equippedChangeLabel).AddTo(this);
             }
             EquippedChange.OnClickAsObservable().Select(getSelectedAvatar).Subscribe(onEquipAvatar).AddTo(this);
 
             // Friends
             FriendListButton.OnClickAsObservable().Do(onBeforeShowMenuFriendList)
                 .SelectMany(x => catchError(onChangeMenuFriendList(x))).Subscribe(onShowMenuFriendList).AddTo(this);
-            click(WaitAcceptButton, onClickFriendListFriend);
-            click(HoldOtherRequestButton, onClickFriendListNewFriend);
+            click(WaitAcceptButton, onClickFriendListWaitAccept);
+            click(HoldOtherRequestButton, onClickFriendListHoldOtherRequest);
             click(SendReliefAllButton, onClickSendReliefAll);
 
             // Weapons and shops
@@ -2416,7 +2416,7 @@ namespace Renlenia
             click(AvatarShopButton, onClickAvatarGachaHorizontal);
             click(ZCoinShopButton, onClickZCoinShop);
             click(VaccineShopButton, onClickVaccineShop);
-            click(SCTShopButton, onClickCoinShop);
+            click(SCTShopButton, onClickSCTShop);
             click(TicketGachaButton, onClickTicketGachaHorizontal);
         }
 
