@@ -2,7 +2,6 @@
 // replies found in a folder, loads the scene named on its command line and reads typed commands in
 // place of the screen and the touch panel; after each command it prints what changed.
 using System;
-using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using Renlenia;

@@ -1,7 +1,6 @@
 // The engine's part, and no more: what each scene that the code names holds, with its serialized
 // references set, and the resources that the code loads. Scene files and art are not written.
 using System;
-using System.Collections;
 using System.Linq;
 using System.Reflection;
 using Renlenia;

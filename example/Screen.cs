@@ -3,7 +3,6 @@
 // and what the game server stand-in was asked.
 using System.Collections.Generic;
 using System.Linq;
-using Davinci.Unity.Utils;
 using Renlenia;
 using UnityEngine;
 using UnityEngine.SceneManagement;

@@ -3,7 +3,6 @@ namespace Renlenia {
   using System;
   using Davinci.Unity;
   using UnityEngine;
-  using UniRx;
 
   public class Blank : MyMonoBehaviour {
     private void Awake() {

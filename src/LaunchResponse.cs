@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.Networking;
 using Davinci.Extensions;
 
 namespace Renlenia
@@ -31,7 +30,7 @@ namespace Renlenia
         {
             // Every list element must be a dictionary or the cast throws. ToArray runs the
             // wrapping once here.
-            AssetBundle = ((IEnumerable<object>)Result.ToList("AssetBundle"))
+            AssetBundle = Result.ToList("AssetBundle")
                 .Select(x => new AssetBundleParam() { Data = (Dictionary<string, object>)x })
                 .ToArray();
         }

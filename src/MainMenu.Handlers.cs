@@ -7,8 +7,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using Renlenia.Helper;
 using Davinci.Unity.Utils;
-using System.Security.Cryptography;
-using UnityEngine.Advertisements;
 
 namespace Renlenia
 {
@@ -333,7 +331,6 @@ namespace Renlenia
 
 					})
 					.AddTo(this);
-				;
 			}
 			else
 			{
@@ -444,7 +441,6 @@ namespace Renlenia
 
 					})
 					.AddTo(this);
-			;
 		}
 
 		private static void onClickLobi(Unit x)
@@ -560,7 +556,6 @@ namespace Renlenia
 					}
 				)
 				.AddTo(this);
-			;
 		}
 
 		private static string getAvatarName(AvatarNode x) {

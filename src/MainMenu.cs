@@ -1,14 +1,11 @@
 namespace Renlenia
 {
-	using Davinci;
-	using Davinci.Unity;
 	using Davinci.Unity.Utils;
 	using System;
 	using System.Collections.Generic;
 	using UniRx;
 	using UniRx.Triggers;
 	using UnityEngine;
-	using UnityEngine.SceneManagement;
 	using UnityEngine.UI;
 	using System.Linq;
 	using System.Text;

@@ -4,7 +4,6 @@ using UniRx.Triggers;
 using UnityEngine;
 using System.Collections.Generic;
 using System.Linq;
-using Davinci.Unity.Utils;
 
 namespace Renlenia
 {

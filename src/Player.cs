@@ -3,7 +3,6 @@ using UniRx;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Davinci.Unity.Utils;
-using Object = System.Object;
 
 namespace Renlenia
 {
@@ -100,8 +99,7 @@ namespace Renlenia
 
         public GameObject getFirstPhase()
         {
-            var spawn = UniqueComponent<GameField>.Instance.getSpawnPhase();
-            return spawn;
+            return UniqueComponent<GameField>.Instance.getSpawnPhase();
         }
 
         public GameObject getNextPhase(GameObject pp)
@@ -259,8 +257,7 @@ namespace Renlenia
         {
             // Returns null when the object has no PhasingPoint; every caller then throws on the
             // member access.
-            var result = pp.GetComponent<PhasingPoint>();
-            return result;
+            return pp.GetComponent<PhasingPoint>();
         }
     }
 }

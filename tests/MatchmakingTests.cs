@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using Davinci.Unity.Utils;
-using Renlenia;
 using Renlenia.GameRoomMatchMakeHelper;
 using UnityEngine;
 using Xunit;

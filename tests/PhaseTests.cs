@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Davinci.Unity.Utils;
-using Renlenia;
 using UnityEngine;
 using Xunit;
 

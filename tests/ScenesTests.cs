@@ -1,6 +1,4 @@
-using System.Linq;
 using System.Reflection;
-using Renlenia;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;

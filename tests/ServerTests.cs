@@ -57,7 +57,7 @@ public class ServerTests : IDisposable
     public void LoginRequestPostsSessionIdAndSocialIdAndDevice(string path)
     {
         UniqueComponent<gv>.Instance.SessionId = "s-1";
-        HttpRequest request = path == "/Loginv2" ? (HttpRequest)new Loginv2Request("social-1") : new Loginv3Request("social-1");
+        HttpRequest request = path == "/Loginv2" ? new Loginv2Request("social-1") : new Loginv3Request("social-1");
         UniqueComponent<gv>.Instance.SessionId = "later";
         request.Send().Subscribe();
 

@@ -1,6 +1,5 @@
 // Stand-in for the game engine's UI controls and events (UnityEngine.UI, UnityEngine.Events): they hold
 // their values and fire their events; nothing is drawn.
-using System;
 using System.Collections.Generic;
 
 namespace UnityEngine.Events
