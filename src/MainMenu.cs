@@ -2265,7 +2265,7 @@ namespace Renlenia
         private readonly Stack<GameObject> MenuStack = new Stack<GameObject>();
 
         /// <summary>
-        /// The mission that the start buttons play. The mission list that sets it is not in this commit.
+        /// The mission that the start buttons play. The mission list that sets it is not among these scripts.
         /// </summary>
         private string SelectedMissionId;
 
@@ -2598,7 +2598,7 @@ namespace Renlenia
 
         /// <summary>
         /// One row per ranked player of the current type, from RankingStartIndex. The result window that would
-        /// pass true is not in this commit, so the flag changes nothing.
+        /// pass true is not among these scripts, so the flag changes nothing.
         /// </summary>
         private void updateRankingNodes(bool isAfterResult)
         {
@@ -2715,7 +2715,7 @@ namespace Renlenia
 
         /// <summary>
         /// Lists the weapons given in the weapon select menu. The selection, owner and buy flags belong to
-        /// the weapon nodes' own view, which is not in this commit.
+        /// the weapon nodes' own view, which is not among these scripts.
         /// </summary>
         private void filteringUserWeapon(List<gv.UserWeapon> weapons, int selectIndex, bool isMyUserWeapon, bool isBuyWeapon)
         {

@@ -70,8 +70,6 @@ namespace Renlenia.Tests
             return Enumerable.Range(0, t.childCount).Select(i => t.GetChild(i).gameObject.name).ToArray();
         }
 
-        // Issue 7
-
         [Fact]
         public void NavigationPushesReturnsChangesAndOpensAndClosesPopups()
         {
@@ -185,8 +183,6 @@ namespace Renlenia.Tests
             Assert.Equal(message, Box.Message);
             Assert.False(UniqueComponent<NowLoading>.Instance.IsShown);
         }
-
-        // Issue 8
 
         [Fact]
         public void AvatarsListShowTheSelectedAndEquipAnotherThroughTheServer()
@@ -319,8 +315,6 @@ namespace Renlenia.Tests
             Assert.True(F<Button>("LineInfoButton").interactable);
         }
 
-        // Issue 9
-
         [Theory]
         [InlineData(gv.UserClass.B, 93784, "26:03:03", "26:03:02", true)]
         [InlineData(gv.UserClass.E, 93784, "", "", false)]
@@ -411,8 +405,6 @@ namespace Renlenia.Tests
             Box.select(MessageBox.Selected.Ok);
             Assert.Equal(SceneCoordinator.Title_Scene, SceneManager.GetActiveScene().name);
         }
-
-        // Issue 5, job 3
 
         private RoomRequest StartMission(string button)
         {
