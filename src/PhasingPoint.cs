@@ -354,7 +354,7 @@ namespace Renlenia
         }
 
         /// <summary>
-        /// spwan地点から進行方向ベクトルを描画&進行方向ベクトルからmove地点もしくはトーン地点に線を描画
+        /// spawn地点から進行方向ベクトルを描画&進行方向ベクトルからmove地点もしくはターン地点に線を描画
         /// </summary>
         private void OnDrawGizmos()
         {
